@@ -169,7 +169,7 @@ namespace DCSharp
                 {
                     return PrintError(ReturnCode.No_Description_Found);
                 }
-                Console.Yellow(Description.GetValue(null).ToString());
+                Console.Yellow(Description.GetValue(null).ToString()).WriteLine();
                 return 0;
             }
             catch
@@ -234,7 +234,7 @@ namespace DCSharp
         {
             if (!File.Exists(taskfile))
             {
-                return PrintError(ReturnCode.File_Not_Exists, $"Error: Task file {taskfile} not found.");
+                return PrintError(ReturnCode.File_Not_Exists, $"Task file {taskfile} not found.");
             }
             string output = GetDllFile(taskfile);
             DateTime dteTaskFile = File.GetLastWriteTimeUtc(taskfile);

@@ -38,10 +38,9 @@ namespace DCSharp.Tests
 
         public void Dispose() => Directory.Delete(dir, true);
 
-        string Write(string name, string source)
+        void Write(string name, string source)
         {
             File.WriteAllText(Path.Combine(dir, name), source);
-            return name;
         }
 
         [Fact]

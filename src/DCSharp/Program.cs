@@ -92,6 +92,7 @@ namespace DCSharp
         /// </summary>
         static int Cmd_Init(string taskfile, bool force = false)
         {
+            if (string.IsNullOrEmpty(taskfile)) { return Cmd_Help(ReturnCode.Bad_Params); }
             if (!force && File.Exists(taskfile))
             {
                 return PrintError(ReturnCode.File_Exists, $"File {taskfile} exists");
@@ -259,7 +260,7 @@ namespace DCSharp
             // System.
             cp.ReferencedAssemblies.Add("System.dll");
             var compiler = CodeDomProvider.CreateProvider("CSharp");
-            var result = compiler.CompileAssemblyFromSource(cp, new string[] { new StreamReader(taskfile).ReadToEnd() });
+            var result = compiler.CompileAssemblyFromSource(cp, new string[] { File.ReadAllText(taskfile) });
             if (result.Errors.HasErrors)
             {
                 Console.Error("Errors:");

@@ -129,6 +129,8 @@ namespace DCSharp.Tests
             Assert.Equal(1, Run("jobs", "--version").code);
             Assert.Equal(2, Run("jobs", "--bogus").code);
             Assert.Equal(2, Run("jobs", "--init", "--other").code);
+            var init = Run("--init");
+            Assert.Equal((1, usage.output, ""), init);
         }
 
         [Fact]

@@ -30,7 +30,7 @@ namespace DCSharp
             }
         }
 
-        public static new Arguments Parse(string[] args)
+        public static Arguments Parse(string[] args)
         {
             return new Arguments(args);
         }

@@ -74,7 +74,7 @@ namespace DCSharp
         static int Cmd_Version()
         {
             Console.WriteLine(Version);
-            return (int)0;
+            return 0;
         }
         /// <summary>
         /// Returns the code as the exit code; a message goes to standard error only for nonzero
@@ -82,7 +82,7 @@ namespace DCSharp
         /// </summary>
         static int PrintError(ReturnCode err, string errmsg = null)
         {
-            if (err != 0)
+            if (err != ReturnCode.Ok)
             { Console.OutError.Error($"Error: {errmsg ?? err.ToString().Replace('_', ' ')}").WriteLine(); }
             return (int)err;
         }
@@ -124,8 +124,7 @@ namespace DCSharp
         /// </summary>
         static int Cmd_List(string taskfile)
         {
-            int err;
-            err = Cmd_Compile(taskfile);
+            int err = Cmd_Compile(taskfile);
             if (err != 0) { return err; }
             try
             {
@@ -283,8 +282,7 @@ namespace DCSharp
         /// </summary>
         static T SafeAssign<T>(Func<T> fn)
         {
-            T assign;
-            assign = default(T);
+            T assign = default(T);
             try
             {
                 assign = fn();
@@ -299,7 +297,7 @@ namespace DCSharp
         static int Cmd_Help(ReturnCode returncode)
         {
             Console.WriteLine($"Dinamic CSharp {Version}");
-            Console.WriteLine($"Usage:");
+            Console.WriteLine("Usage:");
             Console.Tab.Write("DCSharp <").Yellow("taskfile")
                 .Write("[.cs]>").Green(" <task>").WriteLine(" <arguments>");
             Console.Tab.Write("DCSharp <").Yellow("taskfile")
